@@ -446,8 +446,7 @@ namespace EbidSettingChecker
             string version = getAssistantApplicationVersion();
 
             var result = true;
-            // A null version would throw here because Length is read; the exception is not caught.
-            if (version.Length != 0) //バージョンが問題なく取れたら通常通りチェックを続行
+            if (!string.IsNullOrEmpty(version)) //バージョンが問題なく取れたら通常通りチェックを続行
             {
                 // Entries are not trimmed, so "1.0, 2.0" blocks "1.0" and " 2.0", but not "2.0".
                 var notAllowListStr = Config.get("AssistantApplicationVersionNotAllowList");

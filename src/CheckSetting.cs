@@ -348,19 +348,25 @@ namespace EbidSettingChecker
 
             // OpenSubKey returns null if the key is missing, and there is no catch here, so that
             // exception reaches the caller.
-            foreach (var temp in Registry.LocalMachine.OpenSubKey(reg).GetSubKeyNames())
+            using (var uninstallKey = Registry.LocalMachine.OpenSubKey(reg))
             {
-                var hoge = reg + "\\" + temp;
-
-                //表示名
-                var hageku = (string)Registry.LocalMachine.OpenSubKey(hoge).GetValue("DisplayName");
-
-                //表示名が納税者電子申告支援プログラムの名前と一致したら見つかったことにする
-                if (Config.get("AssistantApplicationName").Equals(hageku))
+                foreach (var temp in uninstallKey.GetSubKeyNames())
                 {
-                    return true;
-                }
+                    var hoge = reg + "\\" + temp;
 
+                    using (var subKey = Registry.LocalMachine.OpenSubKey(hoge))
+                    {
+                        //表示名
+                        var hageku = (string)subKey.GetValue("DisplayName");
+
+                        //表示名が納税者電子申告支援プログラムの名前と一致したら見つかったことにする
+                        if (Config.get("AssistantApplicationName").Equals(hageku))
+                        {
+                            return true;
+                        }
+                    }
+
+                }
             }
 
             return false;
@@ -418,19 +424,25 @@ namespace EbidSettingChecker
             }
 
 
-            foreach (var temp in Registry.LocalMachine.OpenSubKey(reg).GetSubKeyNames())
+            using (var uninstallKey = Registry.LocalMachine.OpenSubKey(reg))
             {
-                var hoge = reg + "\\" + temp;
-
-                //表示名
-                var hageku = (string)Registry.LocalMachine.OpenSubKey(hoge).GetValue("DisplayName");
-
-                //表示名が納税者電子申告支援プログラムの名前と一致したら見つかったことにする
-                if (Config.get("AssistantApplicationName").Equals(hageku))
+                foreach (var temp in uninstallKey.GetSubKeyNames())
                 {
-                    // The first matching entry wins if the application is registered more than
-                    // once.
-                    return (string)Registry.LocalMachine.OpenSubKey(hoge).GetValue("DisplayVersion");
+                    var hoge = reg + "\\" + temp;
+
+                    using (var subKey = Registry.LocalMachine.OpenSubKey(hoge))
+                    {
+                        //表示名
+                        var hageku = (string)subKey.GetValue("DisplayName");
+
+                        //表示名が納税者電子申告支援プログラムの名前と一致したら見つかったことにする
+                        if (Config.get("AssistantApplicationName").Equals(hageku))
+                        {
+                            // The first matching entry wins if the application is registered more than
+                            // once.
+                            return (string)subKey.GetValue("DisplayVersion");
+                        }
+                    }
                 }
             }
 

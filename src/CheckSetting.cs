@@ -350,17 +350,17 @@ namespace EbidSettingChecker
             // exception reaches the caller.
             using (var uninstallKey = Registry.LocalMachine.OpenSubKey(reg))
             {
-                foreach (var temp in uninstallKey.GetSubKeyNames())
+                foreach (var subKeyName in uninstallKey.GetSubKeyNames())
                 {
-                    var hoge = reg + "\\" + temp;
+                    var subKeyPath = reg + "\\" + subKeyName;
 
-                    using (var subKey = Registry.LocalMachine.OpenSubKey(hoge))
+                    using (var subKey = Registry.LocalMachine.OpenSubKey(subKeyPath))
                     {
                         //表示名
-                        var hageku = (string)subKey.GetValue("DisplayName");
+                        var displayName = (string)subKey.GetValue("DisplayName");
 
                         //表示名が納税者電子申告支援プログラムの名前と一致したら見つかったことにする
-                        if (Config.get("AssistantApplicationName").Equals(hageku))
+                        if (Config.get("AssistantApplicationName").Equals(displayName))
                         {
                             return true;
                         }
@@ -426,17 +426,17 @@ namespace EbidSettingChecker
 
             using (var uninstallKey = Registry.LocalMachine.OpenSubKey(reg))
             {
-                foreach (var temp in uninstallKey.GetSubKeyNames())
+                foreach (var subKeyName in uninstallKey.GetSubKeyNames())
                 {
-                    var hoge = reg + "\\" + temp;
+                    var subKeyPath = reg + "\\" + subKeyName;
 
-                    using (var subKey = Registry.LocalMachine.OpenSubKey(hoge))
+                    using (var subKey = Registry.LocalMachine.OpenSubKey(subKeyPath))
                     {
                         //表示名
-                        var hageku = (string)subKey.GetValue("DisplayName");
+                        var displayName = (string)subKey.GetValue("DisplayName");
 
                         //表示名が納税者電子申告支援プログラムの名前と一致したら見つかったことにする
-                        if (Config.get("AssistantApplicationName").Equals(hageku))
+                        if (Config.get("AssistantApplicationName").Equals(displayName))
                         {
                             // The first matching entry wins if the application is registered more than
                             // once.

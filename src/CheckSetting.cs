@@ -199,9 +199,9 @@ namespace EbidSettingChecker
                 string[] contents = File.ReadAllLines(javaHomePath + @"\lib\security\java.policy");
 
                 var keyString = Config.get("JavaPolicyString");
-                foreach (var temp in contents)
+                foreach (var line in contents)
                 {
-                    if (temp.Contains(keyString))
+                    if (line.Contains(keyString))
                     {
                         return true;
                     }
@@ -230,11 +230,11 @@ namespace EbidSettingChecker
                 {
                     string[] contents = File.ReadAllLines(configFilePath);
 
-                    foreach (var temp in contents)
+                    foreach (var line in contents)
                     {
                         // The limit of 2 keeps any later '=' inside the value; a line with no '='
                         // leaves one element, and reading keyValue[1] would then throw.
-                        string[] keyValue = temp.Split(new[] { '=' }, 2);
+                        string[] keyValue = line.Split(new[] { '=' }, 2);
 
                         if (keyValue[0].Trim().Equals("deployment.system.config"))
                         {
@@ -256,21 +256,21 @@ namespace EbidSettingChecker
                     return false;
                 }
 
-                string exeptionSiteStr = null;
+                string exceptionSiteFilePath = null;
                 if (File.Exists(systemConfigFilePath))
                 {
                     string[] contents = File.ReadAllLines(systemConfigFilePath);
 
-                    foreach (var temp in contents)
+                    foreach (var line in contents)
                     {
-                        string[] keyValue = temp.Split(new[] { '=' }, 2);
+                        string[] keyValue = line.Split(new[] { '=' }, 2);
 
                         if (keyValue[0].Trim().Equals("deployment.user.security.exception.sites"))
                         {
-                            exeptionSiteStr = keyValue[1].Trim();
-                            exeptionSiteStr = exeptionSiteStr.Replace(@"\:", ":");
-                            Uri uri = new Uri(exeptionSiteStr);
-                            exeptionSiteStr = uri.LocalPath + Uri.UnescapeDataString(uri.Fragment);
+                            exceptionSiteFilePath = keyValue[1].Trim();
+                            exceptionSiteFilePath = exceptionSiteFilePath.Replace(@"\:", ":");
+                            Uri uri = new Uri(exceptionSiteFilePath);
+                            exceptionSiteFilePath = uri.LocalPath + Uri.UnescapeDataString(uri.Fragment);
                             break;
 
                         }
@@ -278,7 +278,7 @@ namespace EbidSettingChecker
 
                 }
 
-                if (exeptionSiteStr == null)
+                if (exceptionSiteFilePath == null)
                 {
                     return false;
                 }
@@ -286,11 +286,11 @@ namespace EbidSettingChecker
                 var keyString = Config.get("JavaExceptionSite");
                 // Throws if the listed file does not exist; the catch then logs a warning and
                 // false is returned.
-                string[] contents2 = File.ReadAllLines(exeptionSiteStr);
+                string[] exceptionSites = File.ReadAllLines(exceptionSiteFilePath);
 
-                foreach (var temp2 in contents2)
+                foreach (var line in exceptionSites)
                 {
-                    if (temp2.Contains(keyString))
+                    if (line.Contains(keyString))
                     {
                         return true;
                     }
@@ -384,11 +384,11 @@ namespace EbidSettingChecker
                 // separator.
                 string[] contents = File.ReadAllLines(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + Config.get("WhiteListPath"));
                 var keyString = Config.get("WhiteListURL");
-                foreach (var temp in contents)
+                foreach (var line in contents)
                 {
                     // Only exact, case-sensitive whole-line matches count; a trailing space or a
                     // comment on the line fails the match.
-                    if (temp.Equals(keyString))
+                    if (line.Equals(keyString))
                     {
                         return true;
                     }

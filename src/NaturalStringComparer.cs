@@ -1,5 +1,3 @@
-using System.Windows.Forms;
-
 using System.Collections.Generic;
 
 namespace EbidSettingChecker

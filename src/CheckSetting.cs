@@ -56,7 +56,7 @@ namespace EbidSettingChecker
 
             // A value that exists but fails to read also returns null here, so it is treated as
             // absent.
-            return getRegKeyValue(keyPath, keyName) == null ? false : true;
+            return getRegKeyValue(keyPath, keyName) != null;
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace EbidSettingChecker
 
                 // Convert.ToString turns a missing value into an empty string, so the Equals calls
                 // below do not throw.
-                var ieEnable = System.Convert.ToString(getRegKeyValue(
+                var ieEnable = Convert.ToString(getRegKeyValue(
                                                         Config.get("IEPopupSiteEnableRegPath"),
                                                         Config.get("IEPopupSiteEnableRegKey")));
 
@@ -138,7 +138,7 @@ namespace EbidSettingChecker
             {
                 // A missing registry value becomes an empty string and matches only when the
                 // configured value is also empty.
-                if (System.Convert.ToString(
+                if (Convert.ToString(
                         getRegKeyValue(
                                 Config.get("IEIncLocalDirPathRegPath"),
                                 Config.get("IEIncLocalDirPathRegKey"))

@@ -13,7 +13,7 @@ namespace EbidSettingChecker
         {
             // A 64-bit OS is inferred only from the x86 Program Files folder existing on drive C;
             // a system installed on another drive reports false.
-            return Directory.Exists(@"C:\Program Files (x86)") ? true : false;
+            return Directory.Exists(@"C:\Program Files (x86)");
         }
 
         /// <summary>
